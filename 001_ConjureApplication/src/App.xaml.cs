@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace ConjureApplication
@@ -7,5 +8,15 @@ namespace ConjureApplication
     /// </summary>
     public class App : Application
     {
+        /// <summary>
+        /// Makes the App first, so that Application.Current exists when the bar window makes its
+        /// ConjureViewModel, then runs it with the bar.
+        /// </summary>
+        [STAThread]
+        public static void Main()
+        {
+            var app = new App();
+            app.Run(new MainWindow());
+        }
     }
 }

@@ -128,6 +128,15 @@ namespace ConjureApplication {
         }
         private double _opacityOfBar;
 
+        public string HotKeys {
+            get { return _hotKeys; }
+            set {
+                _hotKeys = value;
+                OnPropertyChanged("HotKeys");
+            }
+        }
+        private string _hotKeys;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void OnPropertyChanged(string propertyName) {
@@ -405,6 +414,7 @@ namespace ConjureApplication {
             NumberOfResults = 10;
             WidthOfBar = 800;
             OpacityOfBar = 0.85;
+            HotKeys = "Control+Space";
             ColorOfBar = (SolidColorBrush)new BrushConverter().ConvertFrom("#395949");
             ColorOfFileType = (SolidColorBrush)new BrushConverter().ConvertFrom("#C7AC7A");
             ColorOfDirType = (SolidColorBrush)new BrushConverter().ConvertFrom("#98E5BC");
@@ -565,6 +575,9 @@ namespace ConjureApplication {
                             OpacityOfBar = Convert.ToDouble(x[1]);
                         }
                         catch (FormatException) { }
+                    }
+                    else if (x[0] == "Hot_Keys") {
+                        HotKeys = x[1];
                     }
                     else if (x[0] == "Search_Bar_Color") {
                         // ColorOfFFBmark and ColorOfChromeBmark have no key here and keep their
