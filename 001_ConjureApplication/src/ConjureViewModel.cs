@@ -207,6 +207,10 @@ namespace ConjureApplication {
             catch (System.UnauthorizedAccessException) {
                 SetInputWithSelection(p, " <unathorized access> ");
             }
+            catch (System.NullReferenceException) {
+                // The full search needs the index, which is null until the first indexing ends.
+                SetInputWithSelection(p, " <still indexing> ");
+            }
         }
 
         /// <summary>
@@ -572,7 +576,7 @@ namespace ConjureApplication {
                     }
                     else if (x[0] == "Search_Bar_Opacity") {
                         try {
-                            OpacityOfBar = Convert.ToDouble(x[1]);
+                            OpacityOfBar = Convert.ToDouble(x[1], System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch (FormatException) { }
                     }
@@ -582,19 +586,34 @@ namespace ConjureApplication {
                     else if (x[0] == "Search_Bar_Color") {
                         // ColorOfFFBmark and ColorOfChromeBmark have no key here and keep their
                         // constructor values.
-                        ColorOfBar = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        try {
+                            ColorOfBar = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        }
+                        catch (FormatException) { }
                     }
                     else if (x[0] == "File_Type_Color") {
-                        ColorOfFileType = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        try {
+                            ColorOfFileType = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        }
+                        catch (FormatException) { }
                     }
                     else if (x[0] == "Directory_Type_Color") {
-                        ColorOfDirType = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        try {
+                            ColorOfDirType = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        }
+                        catch (FormatException) { }
                     }
                     else if (x[0] == "IE_Favorite_Color") {
-                        ColorOfIEFav = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        try {
+                            ColorOfIEFav = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        }
+                        catch (FormatException) { }
                     }
                     else if (x[0] == "Conjure_Command_Colors") {
-                        ColorOfCommand = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        try {
+                            ColorOfCommand = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                        }
+                        catch (FormatException) { }
                     }
                 }
             }
@@ -625,6 +644,9 @@ namespace ConjureApplication {
                 } else {
                     SetInputWithSelection(p, " <cannot delete> ");
                 }
+            }
+            catch (IOException) {
+                SetInputWithSelection(p, " <cannot delete> ");
             }
             catch (System.ComponentModel.Win32Exception) {
                 SetInputWithSelection(p, " <cannot be accessed> ");
@@ -669,6 +691,10 @@ namespace ConjureApplication {
                     } else {
                         SetInputWithSelection(p, " <cannot rename> ");
                     }
+                }
+                catch (IOException) {
+                    // The new name is taken, or the item is in use.
+                    SetInputWithSelection(p, " <cannot rename> ");
                 }
                 catch (System.ComponentModel.Win32Exception) {
                     SetInputWithSelection(p, " <cannot be accessed> ");

@@ -236,10 +236,11 @@ namespace ConjureApplication
                             Search.Add(created);
                         break;
                     case "Deleted": // Search for path, delete if found
-                        // Only the first entry with this path is removed. Items under a deleted
-                        // folder stay in the list.
+                        // The first entry with this path is removed, then the items under it
+                        // when it was a folder.
                         if (Search.Any(x => x.FilePath == e.FullPath))
                             Search.RemoveAt(Search.FindIndex(x => x.FilePath == e.FullPath));
+                        Search.RemoveAll(x => x.FilePath != null && x.FilePath.StartsWith(e.FullPath + "\\", StringComparison.Ordinal));
                         break;
                 }
             }));
@@ -396,9 +397,9 @@ namespace ConjureApplication
 
                         foreach (var file in contents)
                         {
-                            // Only the text between the first and second '=' is kept, so a URL
-                            // that itself contains '=' is cut at that point.
-                            string[] key_value = file.Split('=');
+                            // Split at the first '=' only, so a URL that itself contains '='
+                            // stays whole.
+                            string[] key_value = file.Split(new[] { '=' }, 2);
                             if (key_value[0] == "URL")
                                 ie_site.FilePath = key_value[1];
                         }
@@ -496,29 +497,33 @@ namespace ConjureApplication
                 path_to_db = path_to_copied_db;
 
                 // Connect to sqlite database
-                System.Data.SQLite.SQLiteConnection conn = new System.Data.SQLite.SQLiteConnection("Data Source=" + path_to_db + ";Version=3;Compress=True;Read Only=True;");
-                System.Data.SQLite.SQLiteCommand cmd = conn.CreateCommand();
-                conn.Open();
-
-                // Only titled bookmarks whose URL contains "http" are listed, which leaves out
-                // folders and place: queries.
-                cmd.CommandText = "SELECT moz_bookmarks.title,moz_places.url FROM moz_bookmarks LEFT JOIN moz_places WHERE moz_bookmarks.fk = moz_places.id AND moz_bookmarks.title != 'null' AND moz_places.url LIKE '%http%';";
-
-                // Query all the (url string, filename string) pairs out of the database
-                System.Data.SQLite.SQLiteDataReader reader = cmd.ExecuteReader();
-                while (reader.Read())
+                // The using blocks release the copy even when a read throws.
+                using (System.Data.SQLite.SQLiteConnection conn = new System.Data.SQLite.SQLiteConnection("Data Source=" + path_to_db + ";Version=3;Compress=True;Read Only=True;"))
+                using (System.Data.SQLite.SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    // 0 = Title/Desc Content/Filename, 1 = Url
-                    SearchResult ff_bookmark = new SearchResult();
-                    ff_bookmark.FilePath = (string)reader[1];
-                    ff_bookmark.FileName = (string)reader[0];
-                    ff_bookmark.FileType = "mozilla firefox bookmark";
-                    ff_bookmark.DateModified = DateTime.Now;
-                    _FF_Bookmarks.Add(ff_bookmark);
-                }
+                    conn.Open();
 
-                // Skipped when a read throws, and the connection is then left open.
-                conn.Close();
+                    // Only titled bookmarks whose URL contains "http" are listed, which leaves out
+                    // folders and place: queries.
+                    cmd.CommandText = "SELECT moz_bookmarks.title,moz_places.url FROM moz_bookmarks LEFT JOIN moz_places WHERE moz_bookmarks.fk = moz_places.id AND moz_bookmarks.title != 'null' AND moz_places.url LIKE '%http%';";
+
+                    // Query all the (url string, filename string) pairs out of the database
+                    using (System.Data.SQLite.SQLiteDataReader reader = cmd.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            // 0 = Title/Desc Content/Filename, 1 = Url
+                            SearchResult ff_bookmark = new SearchResult();
+                            ff_bookmark.FilePath = (string)reader[1];
+                            ff_bookmark.FileName = (string)reader[0];
+                            ff_bookmark.FileType = "mozilla firefox bookmark";
+                            ff_bookmark.DateModified = DateTime.Now;
+                            _FF_Bookmarks.Add(ff_bookmark);
+                        }
+                    }
+
+                    conn.Close();
+                }
             }
             catch (Exception)
             {
@@ -551,7 +556,8 @@ namespace ConjureApplication
                 try
                 {
                     string excluded_directories_file_path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\settings\\excluded_directories.ini";
-                    _exclude = File.ReadAllLines(excluded_directories_file_path).ToList();
+                    // A blank line would be found in every path, so blank lines are skipped.
+                    _exclude = File.ReadAllLines(excluded_directories_file_path).Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
                 }
                 catch (IOException)
                 {
