@@ -631,7 +631,7 @@ namespace ConjureConfigure
                     {
                         try
                         {
-                            OpacityOfBar = Convert.ToDouble(setting[1]);
+                            OpacityOfBar = Convert.ToDouble(setting[1], System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch (FormatException)
                         {
@@ -652,16 +652,25 @@ namespace ConjureConfigure
             {
                 // Turns the final ColorOfBar back into its three components. It expects '#'
                 // followed by six hex digits: "#395949" gives red 0x39 = 57, green 0x59 = 89, blue
-                // 0x49 = 73. A value shorter than seven characters or with non-hex digits throws
-                // here, and nothing in this block catches it.
+                // 0x49 = 73. A value shorter than seven characters or with non-hex digits keeps
+                // the default colour, as an unparsable value of the other keys does.
                 string color = ColorOfBar;
 
                 // Each component setter rebuilds ColorOfBar from all three components, so after
                 // the third line the colour is stored in the uppercase "#RRGGBB" form. The strings
                 // built after the first two lines mix new and old components.
-                RedValue = Convert.ToInt32(color[1].ToString() + color[2], 16);
-                GreenValue = Convert.ToInt32(color[3].ToString() + color[4], 16);
-                BlueValue = Convert.ToInt32(color[5].ToString() + color[6], 16);
+                try
+                {
+                    RedValue = Convert.ToInt32(color[1].ToString() + color[2], 16);
+                    GreenValue = Convert.ToInt32(color[3].ToString() + color[4], 16);
+                    BlueValue = Convert.ToInt32(color[5].ToString() + color[6], 16);
+                }
+                catch (Exception)
+                {
+                    RedValue = 0x39;
+                    GreenValue = 0x59;
+                    BlueValue = 0x49;
+                }
             }
         }
         #endregion
@@ -839,7 +848,7 @@ namespace ConjureConfigure
                 // Keys and the "Key = value" layout must match the names the constructor parses.
                 outFile.WriteLine("Number_Of_Results = " + NumberOfResults);
                 outFile.WriteLine("Search_Bar_Width = " + WidthOfBar);
-                outFile.WriteLine("Search_Bar_Opacity = " + OpacityOfBar);
+                outFile.WriteLine("Search_Bar_Opacity = " + OpacityOfBar.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 outFile.WriteLine("Search_Bar_Color = " + ColorOfBar);
                 outFile.WriteLine("Hot_Keys = " + HotKeyString);
 

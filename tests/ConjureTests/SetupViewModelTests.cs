@@ -75,6 +75,19 @@ namespace ConjureTests
         }
 
         [Fact]
+        public void AColourThatDoesNotParseKeepsTheDefault()
+        {
+            foreach (var colour in new[] { "#1234", "#ZZ5949" })
+            {
+                Write("settings.ini", "Search_Bar_Color = " + colour);
+
+                var vm = new SetupViewModel();
+
+                Assert.Equal("#395949", vm.ColorOfBar);
+            }
+        }
+
+        [Fact]
         public void RemovesTheSelectedIncludedFolder()
         {
             string music = Folder("music"), work = Folder("work");
