@@ -151,8 +151,7 @@ namespace ConjureApplication {
                 // An index of -1 means nothing is selected, so the first result is used. With no
                 // results the index throws and p becomes empty.
                 if (SelectedResultIndex == -1) {
-                    SearchResult temp = Results[0];
-                    p = temp.FilePath;
+                    p = Results[0].FilePath;
                 }
                 else {
                     p = Results[SelectedResultIndex].FilePath;
@@ -279,8 +278,8 @@ namespace ConjureApplication {
 
         private void FullSearchDblClick(object sender, MouseEventArgs e) {
             try {
-                var x = sender as DataGrid;
-                foreach (SearchResult item in x.SelectedItems) {
+                var grid = sender as DataGrid;
+                foreach (SearchResult item in grid.SelectedItems) {
                     Process.Start(item.FilePath);
                 }
             }
@@ -293,27 +292,27 @@ namespace ConjureApplication {
         /// </summary>
         private void FullSearchWindowKeys(object sender, KeyEventArgs e) {
             if (e.Key == Key.F5) {
-                var dummyWindow = sender as Window;
-                string search = dummyWindow.Title;
-                dummyWindow.Close();
+                var window = sender as Window;
+                string search = window.Title;
+                window.Close();
                 FullSearch(search);
             }
         }
 
         private void FullSearchGridMouse(object sender, MouseEventArgs e) {
-            var dummyGrid = sender as DataGrid;
+            var grid = sender as DataGrid;
             // A drag starts only when the press lands on a row. Clicks on headers or the scrollbar
             // then keep their normal behaviour, and the existing selection is what gets dragged.
-            var row = TryFindPoint.TryFindFromPoint<DataGridRow>(dummyGrid, e.GetPosition(dummyGrid));
-            if (dummyGrid.SelectedItems.Count > 0 && row != null) {
+            var row = TryFindPoint.TryFindFromPoint<DataGridRow>(grid, e.GetPosition(grid));
+            if (grid.SelectedItems.Count > 0 && row != null) {
                 try {
                     var filenames = new StringCollection();
                     var data = new DataObject();
-                    foreach (SearchResult item in dummyGrid.SelectedItems) {
+                    foreach (SearchResult item in grid.SelectedItems) {
                         filenames.Add(item.FilePath);
                     }
                     data.SetFileDropList(filenames);
-                    DragDrop.DoDragDrop(dummyGrid, data, DragDropEffects.All);
+                    DragDrop.DoDragDrop(grid, data, DragDropEffects.All);
                 }
                 catch (Exception) { }
             }
@@ -321,38 +320,38 @@ namespace ConjureApplication {
 
         private void FullSearchGridKeys(object sender, KeyEventArgs e) {
             try {
-                var dummyGrid = sender as DataGrid;
+                var grid = sender as DataGrid;
                 if (e.Key == Key.Return) {
-                    foreach (SearchResult item in dummyGrid.SelectedItems) {
+                    foreach (SearchResult item in grid.SelectedItems) {
                         Process.Start(item.FilePath);
                     }
                 }
                 else if (e.Key == Key.Delete && Keyboard.Modifiers == ModifierKeys.Control) {
                     var confirmation = MessageBox.Show("CAUTION! Do you really want to delete the selected item(s)?", "Confirm deletion", MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                     if (confirmation == MessageBoxResult.Yes) {
-                        var searchResults = dummyGrid.ItemsSource as ObservableCollection<SearchResult>;
+                        var searchResults = grid.ItemsSource as ObservableCollection<SearchResult>;
                         bool error = false;
                         // Items are removed from the source only after the loop. Removing them
                         // inside it would change SelectedItems while it is being enumerated.
-                        var haHaRemoveThis = new List<SearchResult>();
-                        foreach (SearchResult item in dummyGrid.SelectedItems) {
+                        var toRemove = new List<SearchResult>();
+                        foreach (SearchResult item in grid.SelectedItems) {
                             try {
                                 // Paths that no longer exist on disk are skipped and stay in the
                                 // grid.
                                 if (File.Exists(item.FilePath)) {
                                     FileSystem.DeleteFile(item.FilePath, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin, UICancelOption.DoNothing);
-                                    haHaRemoveThis.Add(searchResults.First(x => x.FilePath == item.FilePath));
+                                    toRemove.Add(searchResults.First(x => x.FilePath == item.FilePath));
                                 }
                                 else if (Directory.Exists(item.FilePath)) {
                                     FileSystem.DeleteDirectory(item.FilePath, UIOption.OnlyErrorDialogs, RecycleOption.SendToRecycleBin, UICancelOption.DoNothing);
-                                    haHaRemoveThis.Add(searchResults.First(x => x.FilePath == item.FilePath));
+                                    toRemove.Add(searchResults.First(x => x.FilePath == item.FilePath));
                                 }
                             }
                             catch (Exception) {
                                 error = true;
                             }
                         }
-                        foreach (var item in haHaRemoveThis) {
+                        foreach (var item in toRemove) {
                             searchResults.Remove(item);
                         }
                         if (error) {
@@ -367,7 +366,7 @@ namespace ConjureApplication {
                     if (!File.Exists(fn)) {
                         var zip = new ZipFile(fn);
                         bool error = false;
-                        foreach (SearchResult item in dummyGrid.SelectedItems) {
+                        foreach (SearchResult item in grid.SelectedItems) {
                             try {
                                 // An empty directory path puts each file at the archive root.
                                 zip.AddFile(item.FilePath, "");
@@ -560,58 +559,58 @@ namespace ConjureApplication {
                 lines = new string[0];
             }
             foreach (var line in lines) {
-                var x = line.Replace(" ", "").Split('=');
-                if (x.Length > 1) {
-                    if (x[0] == "Number_Of_Results") {
+                var setting = line.Replace(" ", "").Split('=');
+                if (setting.Length > 1) {
+                    if (setting[0] == "Number_Of_Results") {
                         try {
-                            NumberOfResults = Convert.ToInt32(x[1]);
+                            NumberOfResults = Convert.ToInt32(setting[1]);
                         }
                         catch (FormatException) {}
                     }
-                    else if (x[0] == "Search_Bar_Width") {
+                    else if (setting[0] == "Search_Bar_Width") {
                         try {
-                            WidthOfBar = Convert.ToInt32(x[1]);
+                            WidthOfBar = Convert.ToInt32(setting[1]);
                         }
                         catch (FormatException) { }
                     }
-                    else if (x[0] == "Search_Bar_Opacity") {
+                    else if (setting[0] == "Search_Bar_Opacity") {
                         try {
-                            OpacityOfBar = Convert.ToDouble(x[1], System.Globalization.CultureInfo.InvariantCulture);
+                            OpacityOfBar = Convert.ToDouble(setting[1], System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch (FormatException) { }
                     }
-                    else if (x[0] == "Hot_Keys") {
-                        HotKeys = x[1];
+                    else if (setting[0] == "Hot_Keys") {
+                        HotKeys = setting[1];
                     }
-                    else if (x[0] == "Search_Bar_Color") {
+                    else if (setting[0] == "Search_Bar_Color") {
                         // ColorOfFFBmark and ColorOfChromeBmark have no key here and keep their
                         // constructor values.
                         try {
-                            ColorOfBar = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                            ColorOfBar = (SolidColorBrush)new BrushConverter().ConvertFrom(setting[1]);
                         }
                         catch (FormatException) { }
                     }
-                    else if (x[0] == "File_Type_Color") {
+                    else if (setting[0] == "File_Type_Color") {
                         try {
-                            ColorOfFileType = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                            ColorOfFileType = (SolidColorBrush)new BrushConverter().ConvertFrom(setting[1]);
                         }
                         catch (FormatException) { }
                     }
-                    else if (x[0] == "Directory_Type_Color") {
+                    else if (setting[0] == "Directory_Type_Color") {
                         try {
-                            ColorOfDirType = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                            ColorOfDirType = (SolidColorBrush)new BrushConverter().ConvertFrom(setting[1]);
                         }
                         catch (FormatException) { }
                     }
-                    else if (x[0] == "IE_Favorite_Color") {
+                    else if (setting[0] == "IE_Favorite_Color") {
                         try {
-                            ColorOfIEFav = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                            ColorOfIEFav = (SolidColorBrush)new BrushConverter().ConvertFrom(setting[1]);
                         }
                         catch (FormatException) { }
                     }
-                    else if (x[0] == "Conjure_Command_Colors") {
+                    else if (setting[0] == "Conjure_Command_Colors") {
                         try {
-                            ColorOfCommand = (SolidColorBrush)new BrushConverter().ConvertFrom(x[1]);
+                            ColorOfCommand = (SolidColorBrush)new BrushConverter().ConvertFrom(setting[1]);
                         }
                         catch (FormatException) { }
                     }
