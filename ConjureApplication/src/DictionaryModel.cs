@@ -170,12 +170,12 @@ namespace ConjureApplication
             foreach (FileInfo fileInfo in dir.GetFiles("*"))
             {
                 // Read all lines in each .library-ms file
-                foreach (var library in File.ReadAllLines(fileInfo.FullName))
+                foreach (var line in File.ReadAllLines(fileInfo.FullName))
                 {
                     // Find those lines that contain <url>...</url>
-                    if (library.Contains("<url>") && library.Contains("</url>"))
+                    if (line.Contains("<url>") && line.Contains("</url>"))
                     {
-                        string row = library.Trim();
+                        string row = line.Trim();
                         // Takes the text between the tags of a trimmed "<url>PATH</url>" line.
                         // Five characters are skipped for "<url>" and 11 are removed for both
                         // tags, so "<url>C:\Docs</url>" gives "C:\Docs". Anything else on the line
@@ -395,11 +395,11 @@ namespace ConjureApplication
                             // seems to happen with IE for some reason - possibly when files are downloaded?
                         }
 
-                        foreach (var file in contents)
+                        foreach (var line in contents)
                         {
                             // Split at the first '=' only, so a URL that itself contains '='
                             // stays whole.
-                            string[] key_value = file.Split(new[] { '=' }, 2);
+                            string[] key_value = line.Split(new[] { '=' }, 2);
                             if (key_value[0] == "URL")
                                 ie_site.FilePath = key_value[1];
                         }
@@ -440,15 +440,14 @@ namespace ConjureApplication
                         var url = line.Split(new string[] { "\"url\": \"" }, StringSplitOptions.None);
                         if (url.Length == 2)
                         {
-                            url[0].Trim();
                             // filename
                             var url_name = lines[i - 2].Split(new string[] { "\"name\": \"" }, StringSplitOptions.None);
                             if (url_name.Length == 2)
                             {
                                 var file_name = url_name[1].Remove(url_name[1].Length - 1);
-                                // last accessed timestamp
-                                var url_last_accessed = lines[i - 4].Split(new string[] { "\"date_added\": \"" }, StringSplitOptions.None);
-                                if (url_last_accessed.Length == 2)
+                                // date added
+                                var url_date_added = lines[i - 4].Split(new string[] { "\"date_added\": \"" }, StringSplitOptions.None);
+                                if (url_date_added.Length == 2)
                                 {
                                     SearchResult chrome_bookmark = new SearchResult();
                                     // The last character of the value, its closing quote, is cut
@@ -541,11 +540,10 @@ namespace ConjureApplication
             List<string> dig_directories = new List<string> { };
             
             // Load path to common start menu
-            StringBuilder p = new StringBuilder(260);
-            // CSIDL 22 is the all-users Start Menu, the same for every user. The path buffer holds
-            // 260 characters, the MAX_PATH length.
-            int nFolder = 22;
-            SHGetSpecialFolderPath(IntPtr.Zero, p, nFolder, false);
+            StringBuilder commonStartMenuPath = new StringBuilder(260);
+            // The all-users Start Menu, the same for every user. The path buffer holds 260
+            // characters, the MAX_PATH length.
+            SHGetSpecialFolderPath(IntPtr.Zero, commonStartMenuPath, (int)Environment.SpecialFolder.CommonStartMenu, false);
 
             // The exclusion list is loaded on the dispatcher because the watcher handlers read
             // _exclude.
@@ -615,7 +613,7 @@ namespace ConjureApplication
                 // Load shortcuts that are in suggested directories
                 // Start Menu - suggest applications that are in your start menu (shortcuts)
                 // Application Directory - suggest applications that are in either your application folder or the windows system applications
-                string winStartMenu = p.ToString();
+                string winStartMenu = commonStartMenuPath.ToString();
                 string winUserStartMenu = Environment.GetFolderPath(Environment.SpecialFolder.StartMenu);
                 DirectoryInfo winStartMenuDir = Directory.CreateDirectory(winStartMenu);
                 DirectoryInfo winUserStartMenuDir = Directory.CreateDirectory(winUserStartMenu);
@@ -670,7 +668,7 @@ namespace ConjureApplication
 
                     // Watch google chrome favorites directory
                     FileSystemWatcher gc = new FileSystemWatcher();
-                    gc.Path = googleChromeUserData; ;
+                    gc.Path = googleChromeUserData;
                     // The filter is matched without regard to case, so the "Bookmarks" file is
                     // caught. Only Changed events are wired here.
                     gc.Filter = "bookmarks";
