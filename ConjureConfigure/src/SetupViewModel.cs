@@ -93,10 +93,6 @@ namespace ConjureConfigure
         /// </summary>
         private string _hotKeyString;
         /// <summary>
-        /// field for notifying property changed
-        /// </summary>
-        private PropertyChangedEventHandler propertyChanged;
-        /// <summary>
         /// string array of included directories
         /// </summary>
         private string[] _included; 
@@ -594,12 +590,12 @@ namespace ConjureConfigure
                 _settings = new string[0];
             }
 
-            foreach (string lines in _settings)
+            foreach (string line in _settings)
             {
                 // Spaces are stripped so that the "Key = value" lines written by Save parse back.
                 // A value therefore cannot keep spaces. Only the text between the first and second
                 // '=' is used, and lines without '=' are skipped.
-                string[] setting = lines.Replace(" ", "").Split('=');
+                string[] setting = line.Replace(" ", "").Split('=');
                 if (setting.Length > 1)
                 {
                     if (setting[0] == "Number_Of_Results")
@@ -678,41 +674,7 @@ namespace ConjureConfigure
         /// <summary>
         /// property changed event handler
         /// </summary>
-        public event PropertyChangedEventHandler PropertyChanged
- 		{
-	 		// Lock-free subscribe: the combined delegate is swapped in only if the field still
-	 		// holds the delegate read. If another thread changed it in between, the loop retries
-	 		// with the newer value. Delegates are immutable, so no handler is lost.
-	 		add
-	 		{
-                PropertyChangedEventHandler p = this.propertyChanged;
-                PropertyChangedEventHandler temp;
-
-                do
-                {
-                    temp = p;
-                    PropertyChangedEventHandler replacement = (PropertyChangedEventHandler)Delegate.Combine(temp, value);
-                    p = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, replacement, temp);
-                }
-                while (p != temp);
-	 		}
-
-            // Same compare-and-retry loop as add, using Delegate.Remove. Removing a handler that
-            // was never added leaves the list unchanged.
-            remove
- 		    {
-                PropertyChangedEventHandler p = this.propertyChanged;
-                PropertyChangedEventHandler temp;
-
-                do
-                {
-                    temp = p;
-                    PropertyChangedEventHandler replacement = (PropertyChangedEventHandler)Delegate.Remove(temp, value);
-                    p = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, replacement, temp);
-                }
-                while (p != temp);
-	 		}
- 		}
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// invokes the propert changed event handler
@@ -721,9 +683,9 @@ namespace ConjureConfigure
         private void OnPropertyChanged(string propertyName)
         {
             // A null field means no subscribers.
-            if (this.propertyChanged != null)
+            if (this.PropertyChanged != null)
             {
-                this.propertyChanged(
+                this.PropertyChanged(
                     this,
                     new PropertyChangedEventArgs(propertyName));
             }
