@@ -520,8 +520,6 @@ namespace ConjureApplication
                             _FF_Bookmarks.Add(ff_bookmark);
                         }
                     }
-
-                    conn.Close();
                 }
             }
             catch (Exception)
